@@ -11,10 +11,10 @@ using TaleWorlds.MountAndBlade;
 
 namespace Example
 {
-    // Does the game's part: loads the module and drives the game methods that it patches.
+    // Does the game's part: loads the module and drives the methods it patches.
     public static class Program
     {
-        // Loads the dll that SubModule.xml names and calls its sub module's hooks, as the game does.
+        // Loads the dll that SubModule.xml names and calls its hooks, as the game does.
         public static void LoadModule()
         {
             var dir = AppDomain.CurrentDomain.BaseDirectory;
@@ -47,7 +47,7 @@ namespace Example
                 explanation.Lines.ForEach(line => Console.WriteLine("  " + line.Name + " +" + line.Value));
             }
             var clanTier = new DefaultClanTierModel();
-            Console.WriteLine("Companion limit: " + clanTier.GetCompanionLimitForTier(1) + ", clan party limit: " + clanTier.GetPartyLimitForTier(1));
+            Console.WriteLine("Companion limit: " + clanTier.GetCompanionLimitForTier(1) + ", clan party limit: " + clanTier.GetPartyLimitForTier(clan, 1));
 
             var screen = new ClanMembersVM { CurrentSelectedMember = new ClanLordItemVM(lord) };
             screen.ExecuteCommand("DoRefleshPoint", null);

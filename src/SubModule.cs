@@ -158,8 +158,10 @@ namespace WalkIn
     [HarmonyPatch(typeof(DefaultClanTierModel), nameof(DefaultClanTierModel.GetPartyLimitForTier))]
     class WalkIn_Clan_party_Limit_patch
     {
-        public static void Postfix(ref int __result)
+        public static void Postfix(Clan clan, ref int __result)
         {
+            if (clan != Hero.MainHero.Clan)
+                return;
             // With 100 in each skill, leadership gives 2.5, rounded up to 3, and steward gives
             // 3.334, rounded up to 4.
             var leadership = (int)Math.Ceiling(Hero.MainHero.GetSkillValue(DefaultSkills.Leadership) * 0.025);

@@ -36,7 +36,7 @@ namespace TaleWorlds.Library
 
     public class ViewModel
     {
-        // The UI's command dispatch: calls the public method of that name, if there is one.
+        // The UI's command dispatch: calls the public method of that name.
         public virtual void ExecuteCommand(string commandName, object[] parameters) => GetType().GetMethod(commandName)?.Invoke(this, parameters);
     }
 }
@@ -130,7 +130,7 @@ namespace TaleWorlds.CampaignSystem.SandBox.GameComponents
     public class DefaultClanTierModel
     {
         public virtual int GetCompanionLimitForTier(int clanTier) => clanTier + 3;
-        public virtual int GetPartyLimitForTier(int clanTier) => clanTier / 2 + 1;
+        public virtual int GetPartyLimitForTier(Clan clan, int clanTier) => clanTier / 2 + 1;
     }
 }
 

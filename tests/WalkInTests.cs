@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Hero.MainHero is shared: the tests stay in one class, which xunit runs in sequence.
+    // Hero.MainHero is shared, so the tests stay in one class, run in sequence.
     public class WalkInTests
     {
         private static readonly StringWriter Shown = new StringWriter();
@@ -71,7 +71,8 @@ namespace Tests
             Hero.MainHero = HeroWith(75);
             Assert.Equal(3 + 15, model.GetCompanionLimitForTier(0));
             Hero.MainHero = HeroWith(100);
-            Assert.Equal(1 + 3 + 4, model.GetPartyLimitForTier(0));
+            Assert.Equal(1 + 3 + 4, model.GetPartyLimitForTier(Hero.MainHero.Clan, 0));
+            Assert.Equal(1, model.GetPartyLimitForTier(new Clan(), 0));
         }
 
         [Fact]
