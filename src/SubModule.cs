@@ -21,7 +21,7 @@ namespace WalkIn
                 var harmony = new Harmony("mod.walkin.zalvito");
                 harmony.PatchAll();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 InformationManager.DisplayMessage(new InformationMessage("Error Initialising walkin"));
 
@@ -44,7 +44,6 @@ namespace WalkIn
         /// </summary>
         public static void Postfix(MobileParty party, StatExplainer explanation, ref int __result)
         {
-            var leader = party.LeaderHero;
             if (party.LeaderHero != null && party.LeaderHero != Hero.MainHero)
             {
                 // Ceiling means any positive skill adds at least one slot. With 75 in each skill:
@@ -133,8 +132,7 @@ namespace WalkIn
             int num = 0;
             for (CharacterAttributesEnum attr = CharacterAttributesEnum.Vigor; attr < CharacterAttributesEnum.NumCharacterAttributes; attr++)
             {
-                int attributeValue = hero.GetAttributeValue(attr);
-                num += attributeValue;
+                num += hero.GetAttributeValue(attr);
                 // Each attribute is read before it is zeroed, so its full value goes back into
                 // unspent points, capped at 999.
                 hero.SetAttributeValue(attr, 0);
