@@ -61,7 +61,7 @@ namespace WalkIn
                 var charm = (int)Math.Ceiling(party.LeaderHero.GetSkillValue(DefaultSkills.Charm) * 0.3);
                 __result += charm;
                 if (explanation != null && charm > 0)
-                    explanation.AddLine("魅力加成", charm, StatExplainer.OperationType.Add); ;
+                    explanation.AddLine("魅力加成", charm, StatExplainer.OperationType.Add);
             }
             // The main hero gets smaller factors. With 75 in each skill: 52.5 rounds to 53, then
             // 30, then 11.25 rounds to 12.
@@ -78,7 +78,7 @@ namespace WalkIn
                 var charm = (int)Math.Ceiling(party.LeaderHero.GetSkillValue(DefaultSkills.Charm) * 0.15);
                 __result += charm;
                 if (explanation != null && charm > 0)
-                    explanation.AddLine("魅力加成", charm, StatExplainer.OperationType.Add); ;
+                    explanation.AddLine("魅力加成", charm, StatExplainer.OperationType.Add);
             }
         }
 
@@ -97,13 +97,13 @@ namespace WalkIn
             if (commandName == "ExecuteBodySwap" && clm.CurrentSelectedMember.GetHero().IsPartyLeader)
             { 
                 // Only a hero who is not a prisoner can be taken over.
-                if(!clm.CurrentSelectedMember.GetHero().IsPrisoner == true)
+                if(!clm.CurrentSelectedMember.GetHero().IsPrisoner)
                 {
                     ChangePlayerCharacterAction.Apply(clm.CurrentSelectedMember.GetHero());
                     clm.CurrentSelectedMember.GetHero().Clan.SetLeader(clm.CurrentSelectedMember.GetHero());
                 }
             }
-            if (commandName == "DoRefleshPoint" && !clm.CurrentSelectedMember.GetHero().IsPrisoner == true) 
+            if (commandName == "DoRefleshPoint" && !clm.CurrentSelectedMember.GetHero().IsPrisoner) 
             {
                 RefocusHero(clm.CurrentSelectedMember.GetHero());
             }
