@@ -114,14 +114,14 @@ namespace WalkIn
         public static void RefocusHero(Hero hero)
         {
             // Negative focus values are not counted. The refund is capped at 999.
-            int num = 0;
+            int points = 0;
             foreach (SkillObject skill in DefaultSkills.GetAllSkills())
             {
                 int focus = hero.HeroDeveloper.GetFocus(skill);
                 if (focus > 0)
-                    num += focus;
+                    points += focus;
             }
-            hero.HeroDeveloper.UnspentFocusPoints += MBMath.ClampInt(num, 0, 999);
+            hero.HeroDeveloper.UnspentFocusPoints += MBMath.ClampInt(points, 0, 999);
             // Focus is cleared only after it is summed, because reading it afterwards would refund
             // nothing.
             hero.HeroDeveloper.ClearFocuses();
@@ -129,15 +129,15 @@ namespace WalkIn
 
         public static void ReAttHero(Hero hero)
         {
-            int num = 0;
+            int points = 0;
             for (CharacterAttributesEnum attr = CharacterAttributesEnum.Vigor; attr < CharacterAttributesEnum.NumCharacterAttributes; attr++)
             {
-                num += hero.GetAttributeValue(attr);
+                points += hero.GetAttributeValue(attr);
                 // Each attribute is read before it is zeroed, so its full value goes back into
                 // unspent points, capped at 999.
                 hero.SetAttributeValue(attr, 0);
             }
-            hero.HeroDeveloper.UnspentAttributePoints += MBMath.ClampInt(num, 0, 999);
+            hero.HeroDeveloper.UnspentAttributePoints += MBMath.ClampInt(points, 0, 999);
         }
     }
 
